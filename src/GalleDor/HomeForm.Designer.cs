@@ -78,7 +78,7 @@ namespace GalleDor
             this.MapButton.Size = new System.Drawing.Size(38, 24);
             this.MapButton.TabIndex = 65;
             this.MapButton.Text = "Map";
-            this.MapButton.Visible = false;
+            this.MapButton.Click += new System.EventHandler(this.MapButton_Click);
             // 
             // StatusTimer
             // 

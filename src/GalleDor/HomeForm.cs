@@ -104,6 +104,7 @@ namespace GalleDor
         private string m_port = "COM5";
 
         private bool m_isRunning = false;
+        private bool mExitStarted = false;
 
         reader m_rTh;
 
@@ -285,6 +286,10 @@ namespace GalleDor
 
             InitializeComponent();
 
+            mCurrentDir = System.IO.Path.GetDirectoryName(System.Reflection.
+        Assembly.GetExecutingAssembly().Location);
+            mParkingAlgorithm = ParkingAlgorithm.getInstance();
+
             try
             {
                 mAppRunningStream = File.CreateText(mCurrentDir + "\\AppRunning");
@@ -413,8 +418,17 @@ namespace GalleDor
                 AppExit();
             }
 
-            mCurrentDir = System.IO.Path.GetDirectoryName(System.Reflection.
-        Assembly.GetExecutingAssembly().GetName().CodeBase);
+            // The debug buttons write the software inputs to the storage card when it is present.
+            mStorageCardFound = Directory.Exists(Path.Combine("Storage Card", Path.Combine("Mellefen", "Trace")));
+            if (mStorageCardFound)
+            {
+                SwInputsFileName = "Storage Card\\Mellefen\\Trace\\" + DateTime.Now.ToString("yyyy_MM_dd_HHmm") + "_inputs.txt";
+                SwInputs = File.AppendText(SwInputsFileName);
+                SwInputs.AutoFlush = true;
+                DebugBtn.Visible = true;
+                MarkButton.Visible = true;
+                RecButton.Visible = true;
+            }
 
             mDebugCtr = 0;
 
@@ -691,6 +705,7 @@ namespace GalleDor
                     // been seen yet.
                     mLastKnownLat = (int)(position.Latitude * 1000000);
                     mLastKnownLong = (int)(position.Longitude * 1000000);
+                    mCoordinates.SetCoordinates(mLastKnownLat, mLastKnownLong);
 
                     mCharging = mBatteryState.Charging;
 
@@ -713,6 +728,10 @@ namespace GalleDor
                                 mFindMyCarTime = System.DateTime.Now;
                                 mFindMyCarValid = true;
                                 mFindMyCarDrivingCtr = 0;
+
+                                ParkingReporterTask reporterTask = new ParkingReporterTask(mFindMyCarLat, mFindMyCarLong, UserId, mVersionName);
+                                reporterTask.run();
+                                mStatusManager.SetParkingServerStatus(reporterTask.getResult() != null);
 
                                 mReadyToPresentParking = false;
                                 Random rand = new Random();
@@ -784,6 +803,9 @@ namespace GalleDor
         /// </summary>
         public void AppExit()
         {
+            // Application.Exit closes and so disposes this form, which calls AppExit again.
+            if (mExitStarted) return;
+            mExitStarted = true;
             notifyicon.Remove();
             if ((m_rTh != null) && (m_isRunning))
             {
@@ -945,6 +967,8 @@ namespace GalleDor
 
         private void UpdateStatusIcons()
         {
+            ChangeGpsStatus(mStatusManager.GetGpsStatus());
+            ChangeServerStatus(mStatusManager.GetParkingServerStatus());
 
         }
 
@@ -1014,6 +1038,8 @@ namespace GalleDor
 
         private void MapButton_Click(object sender, EventArgs e)
         {
+            if (mapForm == null) mapForm = new MapForm(this);
+            mapForm.Show();
         }
 
 
@@ -1077,6 +1103,10 @@ namespace GalleDor
                 OpenUrl(mCurrentDir + "\\pleasewait.html");
                 System.Threading.Thread.Sleep(500);
                 OpenUrl(url);
+
+                FindMyCarReporterTask reporterTask = new FindMyCarReporterTask(mLastKnownLat, mLastKnownLong, UserId,
+                    mVersionName, Environment.OSVersion.Version.ToString());
+                reporterTask.run();
 
                 tmpTime = System.DateTime.Now;
 
@@ -1253,6 +1283,8 @@ namespace GalleDor
                 }
             }
             mMyPosAvail = gpsFix;
+            mStatusManager.SetGpsStatus(gpsFix ? StatusManager.eGpsStates.GPS_ACTIVE :
+                (gpsOpened ? StatusManager.eGpsStates.GPS_INACTIVE : StatusManager.eGpsStates.GPS_OFF));
             // The screen is repainted only when a caption changes; the last values are stored
             // after the comparison.
             if ((mMyPositionCaption != mLastMyPositionCaption) ||

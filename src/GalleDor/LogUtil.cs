@@ -70,7 +70,7 @@ namespace GalleDor
 
                     fileName = dateTimeString+"_log.csv";
 
-                    System.String dirName = "Storage Card\\Mellefen\\Trace";
+                    System.String dirName = Path.Combine("Storage Card", Path.Combine("Mellefen", "Trace"));
                     // The file and its header row are created only when this directory exists.
                     // Otherwise nothing is written and log stays null.
                     if (System.IO.Directory.Exists(dirName))
@@ -115,7 +115,7 @@ namespace GalleDor
         {
             try
             {
-                log = File.AppendText("Storage Card\\PlaceCom\\Trace\\" + fileName);
+                log = File.AppendText("Storage Card\\Mellefen\\Trace\\" + fileName);
 
                 logDelimiters(place-1);
                 // The surrounding quotes keep commas inside content in a single field.

@@ -477,6 +477,7 @@ namespace GalleDor
             mCoordinates.SetLastViewedCoordinates((int)(mLastLatitude * 1000000), (int)(mLastLongtitude * 1000000));
             LocationUpdateTimer.Enabled = false;
             PreventSleepTimer.Enabled = false;
+            mMainForm.CloseMap();
             Close();
         }
 
@@ -671,6 +672,7 @@ namespace GalleDor
                 mBmpCurrentMap = tmpBmp;
                 MyRes.Close();
                 DateTime ts2 = DateTime.Now;
+                LogUtil.getInstance().logMapGenerationTime(ts2.Ticks - ts1.Ticks);
                 System.Drawing.Imaging.ImageAttributes AlphaBlendingAttrs = new System.Drawing.Imaging.ImageAttributes();
                 mMapDataAvailable = true;
                 // Zoom and position are recorded as last good only on success, so a failed fetch

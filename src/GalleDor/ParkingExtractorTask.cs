@@ -59,6 +59,7 @@ namespace GalleDor
                 response.Close();
 
                 DateTime dt2 = DateTime.Now;
+                LogUtil.getInstance().logServerAccessTime(dt2.Ticks - dt1.Ticks);
             }
 		    catch (Exception)
 		    {

@@ -19,7 +19,7 @@ namespace MapViewer
 			// is shrunk into it.
 			mSingleImageSize.Width = 1204;
 			mSingleImageSize.Height = 838;
-			mSrcBitmap = new Bitmap(mSingleImageSize.Width , mSingleImageSize.Height ,PixelFormat.Format16bppRgb555);
+			mSrcBitmap = new Bitmap(mSingleImageSize.Width , mSingleImageSize.Height ,PixelFormat.Format24bppRgb);
 			mHashedFiles = new Hashtable();
 			mAsse=Assembly.GetExecutingAssembly();
 			mLayers = new ArrayList();
@@ -30,7 +30,7 @@ namespace MapViewer
 			// The name cache is cleared too, so the next load cannot match the old tile set and
 			// skip reloading.
 			mSrcBitmap.Dispose();
-			mSrcBitmap = new Bitmap(mSingleImageSize.Width , mSingleImageSize.Height ,PixelFormat.Format16bppRgb555);
+			mSrcBitmap = new Bitmap(mSingleImageSize.Width , mSingleImageSize.Height ,PixelFormat.Format24bppRgb);
 			mHashedFiles = new Hashtable();
 			
 		}
@@ -221,7 +221,7 @@ namespace MapViewer
 				
 			 }
 			 g.Dispose();
-			 mSrcBitmapWithLayers = new Bitmap(mSingleImageSize.Width , mSingleImageSize.Height ,PixelFormat.Format16bppRgb555);
+			 mSrcBitmapWithLayers = new Bitmap(mSingleImageSize.Width , mSingleImageSize.Height ,PixelFormat.Format24bppRgb);
 			 return true;
 		}
 
@@ -235,7 +235,7 @@ namespace MapViewer
 			if (mDstBitmap != null)
 				mDstBitmap.Dispose();
 
-			mDstBitmap = new Bitmap(mScreenSize.Width , mScreenSize.Height ,PixelFormat.Format16bppRgb555);
+			mDstBitmap = new Bitmap(mScreenSize.Width , mScreenSize.Height ,PixelFormat.Format24bppRgb);
 			
 			Rectangle lDst = new Rectangle(0,0, mScreenSize.Width, mScreenSize.Height);
 			// Maps mSrcRect into the shrunk bitmap. X 760 and width 480 across two columns (factor

@@ -1,0 +1,8 @@
+using System;
+
+namespace GalleDor
+{
+    public class HandleParkingLocations
+    {
+    }
+}
