@@ -387,6 +387,7 @@ namespace GalleDor
             this.AutoScroll = true;
             this.BackColor = System.Drawing.SystemColors.WindowFrame;
             this.ClientSize = new System.Drawing.Size(240, 320);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Controls.Add(this.MapTypeButton);
             this.Controls.Add(this.PreferencesButton);
             this.Controls.Add(this.pictureBox3);

@@ -90,6 +90,20 @@ namespace GalleDor.Tests
         }
 
         [Test]
+        public void MaximizedHomeScreenHoldsItsButtonsAndCaptions()
+        {
+            home.Show();
+            // The shell maximizes the form to a 240x320 screen less its top bar; a tap on the
+            // middle of each button and indicator reaches it.
+            home.Bounds = new System.Drawing.Rectangle(0, 0, 240, 294);
+            foreach (string name in new string[] { "mPreferencesLocation", "mMinimizeLocation", "mMapLocation", "mMyLocAvailRect" })
+            {
+                System.Drawing.Rectangle place = (System.Drawing.Rectangle)Private.Get(home, name);
+                Assert.IsTrue(home.ClientRectangle.Contains(place.X + place.Width / 2, place.Y + place.Height / 2), name);
+            }
+        }
+
+        [Test]
         public void UnplugAfterDrivingParksAndReportsTheCar()
         {
             Private.Click(home, "TodayWriterTimer_Tick");
