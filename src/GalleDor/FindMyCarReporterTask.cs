@@ -34,6 +34,7 @@ namespace GalleDor
             // lat and long are ints, so they appear in the query as plain decimal digits.
             String url = "http://www.parking-service.example/php/parking/process.php?task=find_my_car&user=" + userId + "&version=" + versionName + "&wm_version=" + wmVersion + "&lat=" + lat1 + "&long=" + long1;
 
+            HttpWebResponse response = null;
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
@@ -41,7 +42,7 @@ namespace GalleDor
                 // GetResponse throw, the catch below absorbs it, and result stays null.
                 request.Timeout = 1000;
 
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                response = (HttpWebResponse)request.GetResponse();
 
                 // Get the stream associated with the response.
                 Stream receiveStream = response.GetResponseStream();
@@ -54,6 +55,7 @@ namespace GalleDor
             }
             catch (Exception)
             {
+                if (response != null) response.Close();
             }
         }
 

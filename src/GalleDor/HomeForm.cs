@@ -612,6 +612,9 @@ namespace GalleDor
 
                 offscreencanvas.Dispose();
                 offscreenbitmap.Dispose();
+                prototypefont.Dispose();
+                prototypefont2.Dispose();
+                mBrush.Dispose();
                 UpdateStatusIcons();
             }
             catch
@@ -667,6 +670,8 @@ namespace GalleDor
         /// </summary>
         private void UpdateData(object sender, System.EventArgs args)
         {
+            // The GPS thread may replace the position at any time, so one update reads one copy.
+            GpsPosition position = this.position;
             if (gps.Opened)
 
             {
@@ -816,7 +821,7 @@ namespace GalleDor
                 if (gps.Opened) gps.Close();
                 PowerPolicyNotify(PPN_UNATTENDEDMODE, 0);
                 ReleasePowerRequirement(GpsPowerHandle);
-                mAppRunningStream.Close();
+                if (mAppRunningStream != null) mAppRunningStream.Close();
             }
             mTodayScreenSentence = "Not running";
             mTodayColor = (Int32)TodayScreenColors.BLUE;
@@ -947,7 +952,7 @@ namespace GalleDor
             if (status == StatusManager.eGpsStates.GPS_OFF)
             {
                 mHomeScreenGraphics.DrawImage(mBmpHndlr.pictureGpsNotCon(), mGpsStatusLocation, 0, 0,
-                    mBmpHndlr.pictureGpsNotCon().Width, mBmpHndlr.pictureGpsOn().Height,
+                    mBmpHndlr.pictureGpsNotCon().Width, mBmpHndlr.pictureGpsNotCon().Height,
                     GraphicsUnit.Pixel, mTransparentImageAttr);
             }
             else if (status == StatusManager.eGpsStates.GPS_ACTIVE)

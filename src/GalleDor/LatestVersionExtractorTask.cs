@@ -25,13 +25,14 @@ namespace GalleDor
             String url;
             url = "http://www.parking-service.example/php/parking/process.php?task=get_latest_version&current_version=" + this.versionName;
 
+            HttpWebResponse response = null;
             try
             {
                 DateTime dt1 = DateTime.Now ;
 
                 HttpWebRequest req = (HttpWebRequest) WebRequest.Create(url);
 			    req.Timeout=10000 ;
-                HttpWebResponse response = (HttpWebResponse) req.GetResponse();
+                response = (HttpWebResponse) req.GetResponse();
                 Stream responseStream = response.GetResponseStream();
 
                 StreamReader reader = new StreamReader(responseStream);
@@ -44,6 +45,7 @@ namespace GalleDor
             catch (Exception)
             {
                 //OK
+                if (response != null) response.Close();
             }
        }
 

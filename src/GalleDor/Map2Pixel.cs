@@ -46,8 +46,8 @@ namespace GalleDor
 			}
 			else
 			{
-				x = (int)this.XToL((double)(this.LToX(x) + ((int)X << (MaxZoom - z))));
-				y = (int)this.YToL((double)(this.LToY(y) + ((int)Y << (MaxZoom - z))));
+				x = this.XToL((double)(this.LToX(x) + ((int)X << (MaxZoom - z))));
+				y = this.YToL((double)(this.LToY(y) + ((int)Y << (MaxZoom - z))));
 			}
 
 			tempArray[0] = -x;

@@ -311,6 +311,7 @@ namespace GalleDor
             {
                 components.Dispose();
             }
+            if (disposing) mGraphics.Dispose();
             base.Dispose(disposing);
         }
 
@@ -475,6 +476,8 @@ namespace GalleDor
         {
             // Stored scaled by 1,000,000 and truncated, the same scale readCoordiantes divides by.
             // For example, 32.0853 becomes 32085300.
+            mLastLatitude = mPresentedLatitude;
+            mLastLongtitude = mPresentedLongtitude;
             mCoordinates.SetLastViewedCoordinates((int)(mLastLatitude * 1000000), (int)(mLastLongtitude * 1000000));
             LocationUpdateTimer.Enabled = false;
             PreventSleepTimer.Enabled = false;
@@ -573,8 +576,8 @@ namespace GalleDor
                 // The timer is paused so a tick does not draw while the rectangles are being
                 // rewritten.
                 LocationUpdateTimer.Enabled = false;
-                mIconsSize = (int)((Math.Min(mScreenHeight, mScreenWidth) / 10) * 1.30);
-                mStatusSize = (Math.Min(mScreenHeight, mScreenWidth) / 10);
+                mIconsSize = (int)((Math.Min(screenHeight, screenWidth) / 10) * 1.30);
+                mStatusSize = (Math.Min(screenHeight, screenWidth) / 10);
                 mStatusBarLocation.Width = mScreenWidth;
                 mScreenWidth = screenWidth;
                 mScreenHeight = screenHeight;
@@ -662,14 +665,16 @@ namespace GalleDor
                 LocationUpdateTimer.Enabled = true;
             }
             string strUrl = ComposeUrl(mPresentedLatitude, mPresentedLongtitude, mZoomLevel, mMapWidth, mMapHeight);
+            HttpWebResponse MyRes = null;
             try
             {
                 DateTime ts1 = DateTime.Now;
                 HttpWebRequest MyReq = (HttpWebRequest)WebRequest.Create(strUrl);
                 MyReq.Method = "GET";
-                HttpWebResponse MyRes = (HttpWebResponse)MyReq.GetResponse();
+                MyRes = (HttpWebResponse)MyReq.GetResponse();
                 // The bitmap is built from the response stream before the response is closed.
                 System.Drawing.Bitmap tmpBmp = new System.Drawing.Bitmap(MyRes.GetResponseStream());
+                if (mBmpCurrentMap != mBmpOffLineMap) mBmpCurrentMap.Dispose();
                 mBmpCurrentMap = tmpBmp;
                 MyRes.Close();
                 DateTime ts2 = DateTime.Now;
@@ -688,6 +693,7 @@ namespace GalleDor
             }
             catch (Exception exc)
             {
+                if (MyRes != null) MyRes.Close();
                 mMapDataAvailable = false;
                 mStatusManager.SetMapServerStatus(false);
                 // A pan or zoom whose fetch failed is undone, and the offline bitmap is shown
@@ -695,6 +701,7 @@ namespace GalleDor
                 mZoomLevel = mPrevZoomLevel;
                 mPresentedLatitude = mPrevPresentedLatitude;
                 mPresentedLongtitude = mPrevPresentedLongtitude;
+                if (mBmpCurrentMap != mBmpOffLineMap) mBmpCurrentMap.Dispose();
                 mBmpCurrentMap = mBmpOffLineMap;
                 LocationUpdateTimer.Interval = 15000;
                 LocationUpdateTimer.Enabled = true;

@@ -557,13 +557,13 @@ namespace GalleDor
 							// itself included, which shows where the device lingered.
 							for (tmpInOffset = 0; tmpInOffset < inNumOfPoints; tmpInOffset++)
 							{
-								nInTimeCnt = inStart + tmpInTimeCnt;
+								nInTimeCnt = (inStart + tmpInTimeCnt) % numPoints;
 								if (nInTimeCnt > numPoints)
 								{
 									nInTimeCnt = 0;
 								}
 
-								int nInOffsetCnt = inStart + tmpInOffset;
+								int nInOffsetCnt = (inStart + tmpInOffset) % numPoints;
 								if (nInOffsetCnt > numPoints)
 								{
 									nInOffsetCnt = 0;
@@ -594,7 +594,7 @@ namespace GalleDor
 							// sample, which shows where the walker returned.
 							for (tmpOutTimeCnt = 0; tmpOutTimeCnt < outNumOfPoints; tmpOutTimeCnt++) // j
 							{
-								nInTimeCnt = inStart + tmpInTimeCnt;
+								nInTimeCnt = (inStart + tmpInTimeCnt) % numPoints;
 								if (nInTimeCnt > numPoints)
 								{
 									nInTimeCnt = 0;
@@ -653,7 +653,7 @@ namespace GalleDor
 						// path.
 						if (BestDistance < MAX_DISTANCE)
 						{
-							bestInIx = nMaxIndex + inStart;
+							bestInIx = (nMaxIndex + inStart) % numPoints;
 							isParking = true;
 						}
 

@@ -45,12 +45,13 @@ namespace GalleDor
                             "&long2=" + this.long2 +
                             "&version=" + this.versionName +
                             "&format=text";
+            HttpWebResponse response = null;
 		    try {
                 DateTime dt1 = DateTime.Now;
 
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
                  req.Timeout=10000 ;
-                HttpWebResponse response = (HttpWebResponse)req.GetResponse();
+                response = (HttpWebResponse)req.GetResponse();
                 Stream responseStream = response.GetResponseStream();
 
                 StreamReader reader = new StreamReader(responseStream);
@@ -64,6 +65,7 @@ namespace GalleDor
 		    catch (Exception)
 		    {
                 //OK
+                if (response != null) response.Close();
             }
 
 	    }

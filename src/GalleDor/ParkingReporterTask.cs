@@ -30,7 +30,7 @@ namespace GalleDor
 		public void run()
 		{
 			HttpWebRequest httpReq;
-			HttpWebResponse httpResp;
+			HttpWebResponse httpResp = null;
 			String url = "http://www.parkingservice.example/php/parking/process.php?task=add_parking&user=" + userId + "&version=" + versionName + "&lat=" + lat1 + "&long=" + long1;
 
 			try
@@ -50,6 +50,7 @@ namespace GalleDor
 			}
 			catch(Exception)
 			{
+				if (httpResp != null) httpResp.Close();
 			}
 			
 

@@ -47,6 +47,7 @@ namespace MapViewer
 			set
 			{
 				mScreenSize = value;
+				RecalculateRect();
 			}
 		}
 
@@ -178,10 +179,6 @@ namespace MapViewer
 			 if (CheckFileNames(lNewFileNames))
 				 return false;
 			 mHashedFiles.Clear();
-			 foreach(String fileName in lNewFileNames )
-			 {
-				 mHashedFiles.Add(fileName,fileName);
-			 }
 			 
 			 // The shrink factor is the larger of column and row count, so the whole block fits
 			 // one tile-sized bitmap. Two columns by three rows gives factor 3, with tiles drawn
@@ -222,6 +219,11 @@ namespace MapViewer
 			 }
 			 g.Dispose();
 			 mSrcBitmapWithLayers = new Bitmap(mSingleImageSize.Width , mSingleImageSize.Height ,PixelFormat.Format24bppRgb);
+			 // The names are kept only once every tile has loaded, so a failed load is tried again.
+			 foreach(String fileName in lNewFileNames )
+			 {
+				 mHashedFiles.Add(fileName,fileName);
+			 }
 			 return true;
 		}
 
@@ -247,9 +249,11 @@ namespace MapViewer
 				(int)(mSrcRect.Height / mSrcBitmapZoom + 0.5));
 
 			Graphics g = Graphics.FromImage(mDstBitmap);
-			g.FillRectangle(new SolidBrush(Color.Black),lDst);
+			SolidBrush lBrush = new SolidBrush(Color.Black);
+			g.FillRectangle(lBrush,lDst);
 			g.DrawImage(mSrcBitmapWithLayers , lDst , lSrc , GraphicsUnit.Pixel);
 			g.Dispose();
+			lBrush.Dispose();
 
 		}
 

@@ -90,6 +90,25 @@ namespace GalleDor.Tests
         }
 
         [Test]
+        public void MarkerThatCannotBeWrittenStillClosesAsNotRunning()
+        {
+            CloseHome();
+            string marker = Path.Combine(TestEnvironment.AppDir, "AppRunning");
+            File.Delete(marker);
+            Directory.CreateDirectory(marker);
+            try
+            {
+                home = new HomeForm();
+                Private.Click(home, "CloseBtnTimer_Tick");
+                StringAssert.IsMatch("^4 12 [0-9]+ Not running$", TodayFile());
+            }
+            finally
+            {
+                Directory.Delete(marker);
+            }
+        }
+
+        [Test]
         public void MaximizedHomeScreenHoldsItsButtonsAndCaptions()
         {
             home.Show();
@@ -253,13 +272,15 @@ namespace GalleDor.Tests
 
             double latitude = (double)Private.Get(map, "mPresentedLatitude");
             Private.Call(map, "moveUp");
-            Assert.Greater((double)Private.Get(map, "mPresentedLatitude"), latitude);
+            double viewed = (double)Private.Get(map, "mPresentedLatitude");
+            Assert.Greater(viewed, latitude);
             int zoom = (int)Private.Get(map, "mZoomLevel");
             Private.Call(map, "zoomIn");
             Assert.AreEqual(zoom + 1, Private.Get(map, "mZoomLevel"));
 
             Private.Call(map, "closeForm");
             Assert.IsNull(Private.Get(home, "mapForm"));
+            Assert.AreEqual((int)(viewed * 1000000), CoordinatesDB.getInstance().GetLastViewedCoordinates().CurLat);
         }
 
         [Test]

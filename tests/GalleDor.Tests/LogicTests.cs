@@ -9,7 +9,8 @@ using NUnit.Framework;
 namespace GalleDor.Tests
 {
     /// <summary>
-    /// Feeds ParkingAlgorithm one sample a second: driving north at 50 km/h, or standing still.
+    /// Feeds ParkingAlgorithm one sample a second: driving north at 50 km/h, creeping at 10 km/h,
+    /// or standing still.
     /// </summary>
     public static class Track
     {
@@ -20,21 +21,27 @@ namespace GalleDor.Tests
 
         public static bool Drive(int seconds)
         {
-            bool parked = false;
-            for (int i = 0; i < seconds; i++)
-            {
-                Lat += MicroDegreesPerSecond;
-                parked |= ParkingAlgorithm.getInstance().isParking(Lat, Long, ++time, 5000000, 1);
-            }
-            return parked;
+            return Move(seconds, MicroDegreesPerSecond);
+        }
+
+        public static bool Creep(int seconds)
+        {
+            return Move(seconds, MicroDegreesPerSecond / 5);
         }
 
         public static bool Stop(int seconds)
         {
+            return Move(seconds, 0);
+        }
+
+        private static bool Move(int seconds, int step)
+        {
             bool parked = false;
             for (int i = 0; i < seconds; i++)
             {
-                parked |= ParkingAlgorithm.getInstance().isParking(Lat, Long, ++time, 0, 1);
+                Lat += step;
+                // 125 millionths of a degree a second is 50 km/h, sent as km/h * 100000.
+                parked |= ParkingAlgorithm.getInstance().isParking(Lat, Long, ++time, step * 40000, 1);
             }
             return parked;
         }
@@ -61,6 +68,19 @@ namespace GalleDor.Tests
             Assert.AreEqual(ParkingAlgorithm.DRV, ParkingAlgorithm.getInstance().StateExport);
             Assert.AreEqual(parkedLat, ParkingAlgorithm.getInstance().getCurrLat());
             Assert.AreEqual(Track.Long, ParkingAlgorithm.getInstance().getCurrLong());
+        }
+
+        [Test]
+        public void ParkingAcrossTheEndOfTheDayBufferIsFound()
+        {
+            // The samples wrap to slot 0 while the car creeps to its spot.
+            typeof(ParkingAlgorithm).GetField("currentPoint", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 86400 - 60);
+            Track.Drive(30);
+            Track.Creep(36);
+            int parkedLat = Track.Lat;
+            Assert.IsFalse(Track.Stop(700));
+            Assert.IsTrue(Track.Drive(10));
+            Assert.AreEqual(parkedLat, ParkingAlgorithm.getInstance().getCurrLat(), 100);
         }
 
         [Test]
@@ -151,6 +171,14 @@ namespace GalleDor.Tests
         }
 
         [Test]
+        public void PixelOffsetsTurnBackIntoCoordinates()
+        {
+            double[] ll = Map2pixel.getInstance().XYToLL(0, 0, 34.7818, 32.0853, 15);
+            Assert.AreEqual(-34.7818, ll[0], 0.0001);
+            Assert.AreEqual(-32.0853, ll[1], 0.0001);
+        }
+
+        [Test]
         public void NextMapTypeWrapsAround()
         {
             Assert.AreEqual("satellite", PreferencesData.getInstance().getNextMapType("roadmap"));
@@ -220,6 +248,19 @@ namespace GalleDor.Tests
             Bitmap screen = loader.getDstBitmap();
             Assert.AreEqual(Color.Red.ToArgb(), screen.GetPixel(2, 2).ToArgb());
             Assert.AreEqual(Color.Blue.ToArgb(), screen.GetPixel(35, 30).ToArgb());
+        }
+
+        [Test]
+        public void ImageLoaderLoadsATileThatWasMissingBefore()
+        {
+            ImageLoader loader = Loader(new Point(50, 40));
+            loader.ReloadBitmaps();
+            File.Delete(loader.FilePathPrefix + "0001.png");
+            loader.Center = new Point(50, 100);
+            Assert.Throws<FileNotFoundException>(loader.ReloadBitmaps);
+            SaveTile("0001", Color.Lime);
+            loader.ReloadBitmaps();
+            Assert.AreEqual(Color.Lime.ToArgb(), loader.getDstBitmap().GetPixel(25, 35).ToArgb());
         }
 
         [Test]
