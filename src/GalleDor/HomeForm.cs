@@ -16,7 +16,7 @@ namespace GalleDor
     {
 
         private static int mIconsSize = 24;
-        private static int mBattonSize = 72;
+        private static int mButtonSize = 72;
         public const int PPN_UNATTENDEDMODE = 3;
         private static long TIME_BETWEEN_UPDATES = 400000000;
         private static int RE_SEND_TIMEOUT = 5;
@@ -98,7 +98,7 @@ namespace GalleDor
         [DllImport("coredll.dll", CharSet = CharSet.Unicode)]
         private static extern bool PowerPolicyNotify(int dwMessage, int dwData);
 
-        private bool mDrowBackGround = true;
+        private bool mDrawBackGround = true;
 
         private bool m_isDemoMode = false;
         private string m_port = "COM5";
@@ -142,12 +142,12 @@ namespace GalleDor
         private System.Drawing.Rectangle mRect;
         private System.Drawing.Imaging.ImageAttributes mImageAttr;
         private System.Drawing.Imaging.ImageAttributes mTransparentImageAttr;
-        private HandleParkingLocations mParkLocHhandle;
+        private HandleParkingLocations mParkLocHandle;
         private ImageDB mBmpHndlr;
         private PlatformAPIs mPlatformAPIs;
         private int mScreenHeight = 320;
         private int mScreenWidth = 240;
-        private bool mFormeInitialized = false;
+        private bool mFormInitialized = false;
         private bool mStorageCardFound;
         private bool mOutOfParkingDetectedAndNotSent;
         private int mDetectedLat, mDetectedLong;
@@ -251,7 +251,7 @@ namespace GalleDor
         /// <summary>
         /// The app keeps running minimized; the tray icon brings it back.
         /// </summary>
-        public void Hide2(IntPtr ThisForm)
+        public void Minimize(IntPtr ThisForm)
         {
             ShowWindow(ThisForm, SW_MINIMIZED);
         }
@@ -299,11 +299,11 @@ namespace GalleDor
                 Application.Exit();
             }
             mFirstRun = true;
-            Hide2(this.Handle);
+            Minimize(this.Handle);
 
 
 
-            mParkLocHhandle = new HandleParkingLocations();
+            mParkLocHandle = new HandleParkingLocations();
             mPlatformAPIs = new PlatformAPIs();
 
             // The 1970 start values make the first elapsed-time check come out large.
@@ -332,13 +332,13 @@ namespace GalleDor
 
             mHomeScreenGraphics = this.CreateGraphics();
 
-            // instaniate the image handler
+            // instantiate the image handler
             mBmpHndlr = ImageDB.getInstance();
 
             // Calculate the icon size 1/10 of the smallest dimension
             mIconsSize = Math.Min(mScreenHeight, mScreenWidth) / 10;
-            // The battaom size = 1/10 * 3 for rectangle
-            mBattonSize = mIconsSize * 3;
+            // The button size = 1/10 * 3 for rectangle
+            mButtonSize = mIconsSize * 3;
 
             // Set Image attributes
             mImageAttr = new System.Drawing.Imaging.ImageAttributes();
@@ -448,7 +448,7 @@ namespace GalleDor
                 TodayWriterTimer.Enabled = true;
             }
 
-            mFormeInitialized = true;
+            mFormInitialized = true;
         }
 
         protected void gps_LocationChanged(object sender, LocationChangedEventArgs args)
@@ -474,9 +474,9 @@ namespace GalleDor
         /// </summary>
         public void IconsLocation()
         {
-            mMapLocation = new System.Drawing.Rectangle(10, mScreenHeight - 10, mBattonSize * 2, (int)(mBattonSize * 1.8));
-            mMinimizeLocation = new System.Drawing.Rectangle(mScreenWidth - 10, 10, mBattonSize, mBattonSize);
-            mPreferencesLocation = new System.Drawing.Rectangle(10, 10, mBattonSize, mBattonSize);
+            mMapLocation = new System.Drawing.Rectangle(10, mScreenHeight - 10, mButtonSize * 2, (int)(mButtonSize * 1.8));
+            mMinimizeLocation = new System.Drawing.Rectangle(mScreenWidth - 10, 10, mButtonSize, mButtonSize);
+            mPreferencesLocation = new System.Drawing.Rectangle(10, 10, mButtonSize, mButtonSize);
             mRect = new System.Drawing.Rectangle(0, 0, mBmpHndlr.BackgroundBmp().Width,
                 mBmpHndlr.BackgroundBmp().Height);
             mGpsStatusLocation = new System.Drawing.Rectangle(10, 2, mIconsSize, mIconsSize);
@@ -499,14 +499,14 @@ namespace GalleDor
 
             // Calculate the icon size 1/10 of the smallest dimension
             mIconsSize = Math.Min(mScreenWidth, mScreenHeight) / 10;
-            // The battaom size = 1/10 * 3 for rectangle
-            mBattonSize = mIconsSize * 3;
+            // The button size = 1/10 * 3 for rectangle
+            mButtonSize = mIconsSize * 3;
 
             mRect.Height = mScreenHeight;
             mRect.Width = mScreenWidth;
-            mMapLocation.X = mScreenWidth / 2 - mBattonSize - 10;
-            mMapLocation.Y = mScreenHeight / 2 - mBattonSize / 2 - 20;
-            mMinimizeLocation.X = mScreenWidth - mBattonSize - 10;
+            mMapLocation.X = mScreenWidth / 2 - mButtonSize - 10;
+            mMapLocation.Y = mScreenHeight / 2 - mButtonSize / 2 - 20;
+            mMinimizeLocation.X = mScreenWidth - mButtonSize - 10;
             mBatteryStatusLocation.X = mScreenWidth - mIconsSize - 10;
             mAccelStatusLocation.X = mScreenWidth - mIconsSize * 2 - 6 - 10;
             mStatusBarLocation.Width = mScreenWidth;
@@ -527,7 +527,7 @@ namespace GalleDor
                 Font prototypefont = new Font("Arial", 13,
                   System.Drawing.FontStyle.Regular);
 
-                System.Drawing.SolidBrush mBrush = new SolidBrush(Color.White);
+                System.Drawing.SolidBrush brush = new SolidBrush(Color.White);
                 string statusString;
 
                 Rectangle scr = new Rectangle(0, 0, mScreenWidth, mScreenHeight);
@@ -552,8 +552,8 @@ namespace GalleDor
                         GraphicsUnit.Pixel, mTransparentImageAttr);
                 }
                 statusString = "Minimize";
-                offscreencanvas.DrawString(statusString, prototypefont, mBrush, mMinimizeLocation.X,
-                    mMinimizeLocation.Y + mBattonSize);
+                offscreencanvas.DrawString(statusString, prototypefont, brush, mMinimizeLocation.X,
+                    mMinimizeLocation.Y + mButtonSize);
 
                 // Map location
                 if (mMapClicked == false)
@@ -569,8 +569,8 @@ namespace GalleDor
                         GraphicsUnit.Pixel, mTransparentImageAttr);
                 }
                 statusString = "       Find My Car";
-                offscreencanvas.DrawString(statusString, prototypefont, mBrush, mMapLocation.X,
-                    mMapLocation.Y + mBattonSize * 1.7F);
+                offscreencanvas.DrawString(statusString, prototypefont, brush, mMapLocation.X,
+                    mMapLocation.Y + mButtonSize * 1.7F);
 
                 // PreferencesBrd location
                 if (mPreferencesClicked == false)
@@ -586,22 +586,22 @@ namespace GalleDor
                         GraphicsUnit.Pixel, mTransparentImageAttr);
                 }
                 statusString = " Settings";
-                offscreencanvas.DrawString(statusString, prototypefont, mBrush, mPreferencesLocation.X,
-                    mPreferencesLocation.Y + mBattonSize);
+                offscreencanvas.DrawString(statusString, prototypefont, brush, mPreferencesLocation.X,
+                    mPreferencesLocation.Y + mButtonSize);
 
                 // The form is minimized again on its first paint, after it has been shown;
                 // mFirstRun limits this to once.
                 if (mFirstRun == true)
                 {
-                    Hide2(this.Handle);
+                    Minimize(this.Handle);
                     mFirstRun = false;
                 }
 
                 
                 Font prototypefont2 = new Font("Arial", 9,
                   System.Drawing.FontStyle.Regular);
-                offscreencanvas.DrawString(mCarPositionCaption, prototypefont2, mBrush, mScreenWidth / 2 - mMapLocation.Width / 3.2f, mMapLocation.Y + mBattonSize * 1.28f);
-                offscreencanvas.DrawString(mMyPositionCaption, prototypefont2, mBrush, mMapLocation.X, mScreenHeight - mIconsSize);
+                offscreencanvas.DrawString(mCarPositionCaption, prototypefont2, brush, mScreenWidth / 2 - mMapLocation.Width / 3.2f, mMapLocation.Y + mButtonSize * 1.28f);
+                offscreencanvas.DrawString(mMyPositionCaption, prototypefont2, brush, mMapLocation.X, mScreenHeight - mIconsSize);
 
                 offscreencanvas.DrawImage(mBmpHndlr.LocatedYesNo(mMyPosAvail), mMyLocAvailRect, 0, 0,
                     mBmpHndlr.LocatedYesNo(mMyPosAvail).Width, mBmpHndlr.LocatedYesNo(mMyPosAvail).Height,
@@ -614,7 +614,7 @@ namespace GalleDor
                 offscreenbitmap.Dispose();
                 prototypefont.Dispose();
                 prototypefont2.Dispose();
-                mBrush.Dispose();
+                brush.Dispose();
                 UpdateStatusIcons();
             }
             catch
@@ -848,13 +848,13 @@ namespace GalleDor
 
         private void HomeForm_Resize(object sender, System.EventArgs e)
         {
-            if (mFormeInitialized)
+            if (mFormInitialized)
             {
                 Int32 ScreenHeight = (this.Bottom + this.Top);   // this.Bottom is the total height
                 Int32 ScreenWidth = (this.Left + this.Right);   // this.Right is the total width
                 ChangeLayout(ScreenWidth, ScreenHeight);
 
-                mDrowBackGround = true;
+                mDrawBackGround = true;
             }
         }
 
@@ -865,7 +865,7 @@ namespace GalleDor
 
         private void HomeForm_Load(object sender, System.EventArgs e)
         {
-            mDrowBackGround = true;
+            mDrawBackGround = true;
             UpdateStatusIcons();
         }
         private void PlayDingDongSound()
@@ -887,11 +887,11 @@ namespace GalleDor
             bool fileCreated = true;
 
             DateTime UtcTime = System.DateTime.UtcNow;
-            TimeSpan mSpan;
-            DateTime mOldDate = new DateTime(1970, 1, 1, 0, 0, 0);
-            mSpan = UtcTime.Subtract(mOldDate);
+            TimeSpan span;
+            DateTime oldDate = new DateTime(1970, 1, 1, 0, 0, 0);
+            span = UtcTime.Subtract(oldDate);
             // Seconds since 1970-01-01, from ticks divided by 10^7.
-            Int64 unixSeconds = (Int64)(mSpan.Ticks / 10000000);
+            Int64 unixSeconds = (Int64)(span.Ticks / 10000000);
 
             //The order of things is the following
             //Color
@@ -1155,7 +1155,7 @@ namespace GalleDor
         {
             MinimizeBtnTimer.Enabled = false;
             mMinimizeClicked = false;
-            Hide2(this.Handle);
+            Minimize(this.Handle);
         }
 
         private void StatusTimer_Tick(object sender, EventArgs e)
@@ -1320,12 +1320,12 @@ namespace GalleDor
             }
             // Local time is used here, matching mFindMyCarTime and mLastTodayFileWrite, which are
             // also set from Now.
-            DateTime UtcTime = System.DateTime.Now;
+            DateTime LocalTime = System.DateTime.Now;
             // Ticks are 100 ns, so dividing by 10000000 gives whole seconds.
-            Int64 timeElapsed = (UtcTime.Ticks - mLastTodayFileWrite.Ticks) / 10000000;
+            Int64 timeElapsed = (LocalTime.Ticks - mLastTodayFileWrite.Ticks) / 10000000;
 
 
-            Int64 timeElapsedSincePark = (UtcTime.Ticks - mFindMyCarTime.Ticks) / 10000000;
+            Int64 timeElapsedSincePark = (LocalTime.Ticks - mFindMyCarTime.Ticks) / 10000000;
 
             // A parking overrides the speed sentence and the green color set above, so red wins
             // whenever a parking is shown.
@@ -1349,7 +1349,7 @@ namespace GalleDor
             if ((timeElapsed > 30) || (mTodayScreenSentence != mLastTodayScreenSentence))
             {
                 mLastTodayScreenSentence = mTodayScreenSentence;
-                mLastTodayFileWrite = UtcTime;
+                mLastTodayFileWrite = LocalTime;
                 WritePark2file(mTodayColor, mTodayScreenSentence);
             }
         }

@@ -430,24 +430,24 @@ namespace GalleDor
         }
 
         /// <summary>
-        /// A BattaryStatus of 7 returns the full icon. Values 0–6 pick a level icon, using the
-        /// charging variant when GhargingStatus is set. For example, level 3 while charging gives
+        /// A BatteryStatus of 7 returns the full icon. Values 0–6 pick a level icon, using the
+        /// charging variant when ChargingStatus is set. For example, level 3 while charging gives
         /// BATTERYLEVEL0LOAD (10) + 3 = 13, which is BATTERYLEVEL3LOAD. Values outside 0–7 are not
         /// checked.
         /// </summary>
-        public Bitmap BatteryStatusBmp(int BattaryStatus, bool GhargingStatus)
+        public Bitmap BatteryStatusBmp(int BatteryStatus, bool ChargingStatus)
         {
-            if (BattaryStatus == 7)
+            if (BatteryStatus == 7)
             {
                 return GetBitmap(eStatus.BATTERYFULL);
             }
-            if (GhargingStatus)
+            if (ChargingStatus)
             {
-                return GetBitmap(eStatus.BATTERYLEVEL0LOAD + BattaryStatus);
+                return GetBitmap(eStatus.BATTERYLEVEL0LOAD + BatteryStatus);
             }
             else
             {
-                return GetBitmap(eStatus.BATTERYLEVEL0 + BattaryStatus);
+                return GetBitmap(eStatus.BATTERYLEVEL0 + BatteryStatus);
             }
         }
 

@@ -65,15 +65,15 @@ namespace GalleDor
         /// Works out the degrees that a map of width x height pixels covers at this zoom, then
         /// fetches the parkings inside it into ParkingDB.
         /// </summary>
-        public void updateLocation(double latitude, double longtitude, int width, int height, int zoom)
+        public void updateLocation(double latitude, double longitude, int width, int height, int zoom)
         {
             double degreesPerPixel = 360.0 / (256 << zoom);
             mLongSpan = width * degreesPerPixel;
             mLatSpan = height * degreesPerPixel * Math.Cos(latitude * Math.PI / 180);
 
             ParkingExtractorTask task = new ParkingExtractorTask((latitude - mLatSpan / 2) * 1000000,
-                (latitude + mLatSpan / 2) * 1000000, (longtitude - mLongSpan / 2) * 1000000,
-                (longtitude + mLongSpan / 2) * 1000000, mUserId, mVersionName);
+                (latitude + mLatSpan / 2) * 1000000, (longitude - mLongSpan / 2) * 1000000,
+                (longitude + mLongSpan / 2) * 1000000, mUserId, mVersionName);
             task.run();
             string result = task.getResult();
             if (result != null)

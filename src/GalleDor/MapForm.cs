@@ -73,7 +73,7 @@ namespace GalleDor
 
         private double mLastLatitude = 0.0;
 
-        private double mLastLongtitude = 0.0;
+        private double mLastLongitude = 0.0;
 
         private bool mAutoUpdatePosition = true;
 
@@ -83,7 +83,7 @@ namespace GalleDor
 
         private bool mWasGpsFix = false;
 
-        private bool mFormeInitialized = false;
+        private bool mFormInitialized = false;
 
         private bool mGraphicsInitDone = false;
 
@@ -161,15 +161,15 @@ namespace GalleDor
         //map related variables
         private double mCurrentLatitude;
 
-        private double mCurrentLongtitude;
+        private double mCurrentLongitude;
 
         private double mPresentedLatitude;
 
-        private double mPresentedLongtitude;
+        private double mPresentedLongitude;
 
         private double mPrevPresentedLatitude;
 
-        private double mPrevPresentedLongtitude;
+        private double mPrevPresentedLongitude;
 
         /// <summary>
         /// Static, so it is shared by every MapForm. The constructor resets it.
@@ -239,18 +239,18 @@ namespace GalleDor
             mBmpOffLineMap = mBmpCurrentMap;
             mMapGraphics = Graphics.FromImage(mBmpCurrentMap);
             mCurrentLatitude = 0.0;
-            mCurrentLongtitude = 0.0;
+            mCurrentLongitude = 0.0;
             mPresentedLatitude = 0.0;
-            mPresentedLongtitude = 0.0;
+            mPresentedLongitude = 0.0;
             mPrevPresentedLatitude = 0.0;
-            mPrevPresentedLongtitude = 0.0;
+            mPrevPresentedLongitude = 0.0;
             mPrevnCoord[0] = mCurrentLatitude;
-            mPrevnCoord[1] = mCurrentLongtitude;
+            mPrevnCoord[1] = mCurrentLongitude;
             // The timers start last, because a tick reads all of the state set above.
             LocationUpdateTimer.Enabled = true;
             PreventSleepTimer.Enabled = true;
             // This gates MapForm_Resize, which may fire before the constructor has finished.
-            mFormeInitialized = true;
+            mFormInitialized = true;
         }
 
         private void GraphicsInit()
@@ -260,8 +260,8 @@ namespace GalleDor
             mScreenHeight = this.Bottom + this.Top;
             mScreenWidth = this.Left + this.Right;
             // The requested map is at most 640 pixels on each side.
-            mMapHeight = Math.Min(mScreenHeight, MAX_MAP_RESOLUTION_X);
-            mMapWidth = Math.Min(mScreenWidth, MAX_MAP_RESOLUTION_Y);
+            mMapHeight = Math.Min(mScreenHeight, MAX_MAP_RESOLUTION_Y);
+            mMapWidth = Math.Min(mScreenWidth, MAX_MAP_RESOLUTION_X);
             // Inner frame that the fix may move in before a new map is fetched. On 240x320: minX
             // 20, maxX 220, minY 20, maxY 300.
             mMapMinX = mScreenWidth / 2 - mMapWidth / 2 + MAP_BORDER;
@@ -348,7 +348,7 @@ namespace GalleDor
             // 
             this.ZoomTimer.Enabled = true;
             this.ZoomTimer.Interval = 15000;
-            this.ZoomTimer.Tick += new System.EventHandler(this.ZoomTimer_Tick_1);
+            this.ZoomTimer.Tick += new System.EventHandler(this.ZoomTimer_Tick);
             // 
             // PreferencesButton
             // 
@@ -439,7 +439,7 @@ namespace GalleDor
                 else if (FirstMapUpdate == true)
                 {
                     mPrevnCoord[0] = mCurrentLatitude;
-                    mPrevnCoord[1] = mCurrentLongtitude;
+                    mPrevnCoord[1] = mCurrentLongitude;
                     updateWebBrowser();
                     FirstMapUpdate = false;
                 }
@@ -474,11 +474,11 @@ namespace GalleDor
         }
         private void closeForm()
         {
-            // Stored scaled by 1,000,000 and truncated, the same scale readCoordiantes divides by.
+            // Stored scaled by 1,000,000 and truncated, the same scale readCoordinates divides by.
             // For example, 32.0853 becomes 32085300.
             mLastLatitude = mPresentedLatitude;
-            mLastLongtitude = mPresentedLongtitude;
-            mCoordinates.SetLastViewedCoordinates((int)(mLastLatitude * 1000000), (int)(mLastLongtitude * 1000000));
+            mLastLongitude = mPresentedLongitude;
+            mCoordinates.SetLastViewedCoordinates((int)(mLastLatitude * 1000000), (int)(mLastLongitude * 1000000));
             LocationUpdateTimer.Enabled = false;
             PreventSleepTimer.Enabled = false;
             mMainForm.CloseMap();
@@ -518,13 +518,13 @@ namespace GalleDor
         }
         private void moveRight()
         {
-            mPresentedLongtitude += LocationUtil.getInstance(mMainForm.UserId, mMainForm.mVersionName).getCurrentLongSpan() / 2.0;
+            mPresentedLongitude += LocationUtil.getInstance(mMainForm.UserId, mMainForm.mVersionName).getCurrentLongSpan() / 2.0;
             mAutoUpdatePosition = false;
             updateWebBrowser();
         }
         private void moveLeft()
         {
-            mPresentedLongtitude -= LocationUtil.getInstance(mMainForm.UserId, mMainForm.mVersionName).getCurrentLongSpan() / 2.0;
+            mPresentedLongitude -= LocationUtil.getInstance(mMainForm.UserId, mMainForm.mVersionName).getCurrentLongSpan() / 2.0;
             mAutoUpdatePosition = false;
             updateWebBrowser();
         }
@@ -532,7 +532,7 @@ namespace GalleDor
         /// Hides the zoom controls once the 15 s interval has passed, and disables itself so it
         /// fires once per showing.
         /// </summary>
-        private void ZoomTimer_Tick_1(object sender, System.EventArgs e)
+        private void ZoomTimer_Tick(object sender, System.EventArgs e)
         {
             mDrawZoomStatus = false;
             ZoomTimer.Enabled = false;
@@ -540,14 +540,14 @@ namespace GalleDor
         #endregion
 
         #region "URL and Update"
-        private string ComposeUrl(double latitude, double longtitude, int zoom, int xsize, int ysize)
+        private string ComposeUrl(double latitude, double longitude, int zoom, int xsize, int ysize)
         {
             string language = PreferencesData.getInstance().MapLanguage;
             string maptype = PreferencesData.getInstance().MapType;
             string strUrl = "http://maps.google.com/staticmap?center=";
             strUrl += Convert.ToString(latitude);
             strUrl += ",";
-            strUrl += Convert.ToString(longtitude);
+            strUrl += Convert.ToString(longitude);
             strUrl += "&key=YOUR_MAPS_API_KEY&maptype=";
             strUrl += maptype;
             strUrl += getParkingMarkers();
@@ -615,8 +615,8 @@ namespace GalleDor
                 mBatteryStatusLocation.X = mScreenWidth - mStatusSize - 10;
                 mAccelStatusLocation.X = mScreenWidth - mStatusSize * 2 - 6 - 10;
                 mStatusBarLocation.Width = mScreenWidth;
-                mMapHeight = Math.Min(mScreenHeight, MAX_MAP_RESOLUTION_X);
-                mMapWidth = Math.Min(mScreenWidth, MAX_MAP_RESOLUTION_Y);
+                mMapHeight = Math.Min(mScreenHeight, MAX_MAP_RESOLUTION_Y);
+                mMapWidth = Math.Min(mScreenWidth, MAX_MAP_RESOLUTION_X);
                 mMapMinX = mScreenWidth / 2 - mMapWidth / 2 + MAP_BORDER;
                 mMapMinY = mScreenHeight / 2 - mMapHeight / 2 + MAP_BORDER;
                 mMapMaxX = mScreenWidth / 2 + mMapWidth / 2 - MAP_BORDER;
@@ -634,7 +634,7 @@ namespace GalleDor
         {
             int ScreenHeight = this.Bottom + this.Top;
             int ScreenWidth = this.Left + this.Right;
-            if (mFormeInitialized)
+            if (mFormInitialized)
             {
                 ChangeLayout(ScreenWidth, ScreenHeight);
             }
@@ -658,13 +658,13 @@ namespace GalleDor
             {
                 // If the location update throws, the timer is re-enabled and the map fetch still
                 // goes ahead.
-                LocationUtil.getInstance(mMainForm.UserId, mMainForm.mVersionName).updateLocation(mPresentedLatitude, mPresentedLongtitude, mScreenWidth, mScreenHeight, mZoomLevel);
+                LocationUtil.getInstance(mMainForm.UserId, mMainForm.mVersionName).updateLocation(mPresentedLatitude, mPresentedLongitude, mScreenWidth, mScreenHeight, mZoomLevel);
             }
             catch (Exception ex)
             {
                 LocationUpdateTimer.Enabled = true;
             }
-            string strUrl = ComposeUrl(mPresentedLatitude, mPresentedLongtitude, mZoomLevel, mMapWidth, mMapHeight);
+            string strUrl = ComposeUrl(mPresentedLatitude, mPresentedLongitude, mZoomLevel, mMapWidth, mMapHeight);
             HttpWebResponse MyRes = null;
             try
             {
@@ -685,7 +685,7 @@ namespace GalleDor
                 // can roll back to them.
                 mPrevZoomLevel = mZoomLevel;
                 mPrevPresentedLatitude = mPresentedLatitude;
-                mPrevPresentedLongtitude = mPresentedLongtitude;
+                mPrevPresentedLongitude = mPresentedLongitude;
                 // Refresh every 2 s after a successful fetch, and every 15 s after a failure.
                 LocationUpdateTimer.Interval = 2000;
                 mStatusManager.SetMapServerStatus(true);
@@ -700,7 +700,7 @@ namespace GalleDor
                 // instead.
                 mZoomLevel = mPrevZoomLevel;
                 mPresentedLatitude = mPrevPresentedLatitude;
-                mPresentedLongtitude = mPrevPresentedLongtitude;
+                mPresentedLongitude = mPrevPresentedLongitude;
                 if (mBmpCurrentMap != mBmpOffLineMap) mBmpCurrentMap.Dispose();
                 mBmpCurrentMap = mBmpOffLineMap;
                 LocationUpdateTimer.Interval = 15000;
@@ -709,7 +709,7 @@ namespace GalleDor
             // The anchor for screen projection is the presented centre, which after a failure is
             // the restored one.
             mPrevnCoord[0] = mPresentedLatitude;
-            mPrevnCoord[1] = mPresentedLongtitude;
+            mPrevnCoord[1] = mPresentedLongitude;
             mPrevScreenCoord[0] = mScreenWidth / 2;
             mPrevScreenCoord[1] = mScreenHeight / 2;
             // The zoom controls are hidden after every fetch.
@@ -775,7 +775,7 @@ namespace GalleDor
             else bmpServerState = mBmpHndlr.pictureServerOff();
             IconGraphics.DrawImage(bmpGpsState, mGpsStatusLocation, 0, 0, bmpGpsState.Width, bmpGpsState.Height, System.Drawing.GraphicsUnit.Pixel, mTransparentImageAttr);
             IconGraphics.DrawImage(bmpServerState, mServerStatusLocation, 0, 0, bmpServerState.Width, bmpServerState.Height, System.Drawing.GraphicsUnit.Pixel, mTransparentImageAttr);
-            Bitmap tempBmp = mBmpHndlr.BatteryStatusBmp(mStatusManager.GetBatteryStatus(), mStatusManager.GetGhargingStatus());
+            Bitmap tempBmp = mBmpHndlr.BatteryStatusBmp(mStatusManager.GetBatteryStatus(), mStatusManager.GetChargingStatus());
             IconGraphics.DrawImage(tempBmp, mBatteryStatusLocation, 0, 0, tempBmp.Width, tempBmp.Height, System.Drawing.GraphicsUnit.Pixel, mTransparentImageAttr);
             // The internet icon reflects the map server status set by updateWebBrowser.
             tempBmp = mBmpHndlr.InternetStatusBmp(mStatusManager.GetMapServerStatus());
@@ -885,12 +885,12 @@ namespace GalleDor
             if (e.X < mIconMapCurrentPositionLocation.Right && e.X > mIconMapCurrentPositionLocation.Left &&
                 e.Y > mIconMapCurrentPositionLocation.Top && e.Y < mIconMapCurrentPositionLocation.Bottom)
             {
-                // Returns to follow mode. The immediate read happens only when no readCoordiantes
+                // Returns to follow mode. The immediate read happens only when no readCoordinates
                 // pass is running.
                 mAutoUpdatePosition = true;
                 if (mFrameUpdated)
                 {
-                    readCoordiantes();
+                    readCoordinates();
                 }
                 hit++;
             }
@@ -980,18 +980,17 @@ namespace GalleDor
         /// </summary>
         private void UpdateMapFrame()
         {
-            System.Drawing.Rectangle srcRect;
+            System.Drawing.Rectangle mapRect;
             System.Drawing.Rectangle dstRect;
             System.Drawing.Bitmap RetFrame;
             System.Drawing.Bitmap Frame = CopyBitmap(mBmpCurrentMap);
-            // Despite its name, this is the target rectangle in RetFrame, centring the map. With a
-            // 240x320 screen and map it is (0,0). A smaller map leaves the background visible
-            // around it.
-            srcRect = new System.Drawing.Rectangle(mScreenWidth / 2 - Frame.Width / 2, mScreenHeight / 2 - Frame.Height / 2, Frame.Width, Frame.Height);
+            // The target rectangle in RetFrame, centring the map. With a 240x320 screen and map it
+            // is (0,0). A smaller map leaves the background visible around it.
+            mapRect = new System.Drawing.Rectangle(mScreenWidth / 2 - Frame.Width / 2, mScreenHeight / 2 - Frame.Height / 2, Frame.Width, Frame.Height);
             dstRect = new System.Drawing.Rectangle(0, 0, mScreenWidth, mScreenHeight);
             RetFrame = CopyBitmap(mBmpHndlr.MapScreenBmp());
             mMapGraphics = Graphics.FromImage(RetFrame);
-            mMapGraphics.DrawImage(Frame, srcRect, 0, 0, Frame.Width, Frame.Height, System.Drawing.GraphicsUnit.Pixel, mTransparentImageAttr);
+            mMapGraphics.DrawImage(Frame, mapRect, 0, 0, Frame.Width, Frame.Height, System.Drawing.GraphicsUnit.Pixel, mTransparentImageAttr);
             // With map data, the no-GPS message is drawn over the map when the signal is gone.
             // Without map data, no-GPS is shown if there has never been a fix, otherwise
             // no-map-data.
@@ -1032,29 +1031,29 @@ namespace GalleDor
             double[] ret_ll = new double[2];
             // LLToXY takes longitude before latitude. It returns the pixel offset of the fix from
             // the anchor at the current zoom.
-            ret_ll = mMap2pixelHandler.LLToXY(mPrevnCoord[1], mPrevnCoord[0], mCurrentLongtitude, mCurrentLatitude, mZoomLevel);
+            ret_ll = mMap2pixelHandler.LLToXY(mPrevnCoord[1], mPrevnCoord[0], mCurrentLongitude, mCurrentLatitude, mZoomLevel);
             // The offset is added to the anchor's screen pixel, which is the screen centre after
             // every fetch.
             mScreenCoord[0] = mPrevScreenCoord[0] + ret_ll[0];
             mScreenCoord[1] = mPrevScreenCoord[1] + ret_ll[1];
         }
-        private void readCoordiantes()
+        private void readCoordinates()
         {
-            // While false, timer ticks and the current-position tap skip readCoordiantes, so a
+            // While false, timer ticks and the current-position tap skip readCoordinates, so a
             // pass never starts inside another.
             mFrameUpdated = false;
             if (mAutoUpdatePosition)
             {
                 mCurrCoordinates = mCoordinates.GetCoordinates();
                 mCurrentLatitude = mCurrCoordinates.CurLat / 1000000.0;
-                mCurrentLongtitude = mCurrCoordinates.CurLong / 1000000.0;
+                mCurrentLongitude = mCurrCoordinates.CurLong / 1000000.0;
                 // A zero latitude or longitude is treated as no fix, so a real position on the
                 // equator or the prime meridian reads as no signal.
-                if ((mCurrentLatitude != 0) && (mCurrentLongtitude != 0))
+                if ((mCurrentLatitude != 0) && (mCurrentLongitude != 0))
                 {
                     mGpsSignalAvailable = true;
                     mPresentedLatitude = mCurrentLatitude;
-                    mPresentedLongtitude = mCurrentLongtitude;
+                    mPresentedLongitude = mCurrentLongitude;
                     // The zoom is reset to DEFAULT_ZOOM only on the first fix after having none,
                     // so a zoom the user chose is kept while the fix lasts.
                     if (!mWasGpsFix)
@@ -1084,7 +1083,7 @@ namespace GalleDor
                     mPrevScreenCoord[0] = mScreenWidth / 2;
                     mPrevScreenCoord[1] = mScreenHeight / 2;
                     mPrevnCoord[0] = mCurrentLatitude;
-                    mPrevnCoord[1] = mCurrentLongtitude;
+                    mPrevnCoord[1] = mCurrentLongitude;
                     GetScreenCoordinates();
                     PositionUpdated();
                 }
@@ -1105,7 +1104,7 @@ namespace GalleDor
         {
             if (mFrameUpdated)
             {
-                readCoordiantes();
+                readCoordinates();
             }
         }
 

@@ -67,7 +67,7 @@ namespace GalleDor
             return PlatformServices.getBatteryState().Level;
         }
 
-        public bool GetGhargingStatus()
+        public bool GetChargingStatus()
         {
             return PlatformServices.getBatteryState().Charging == 1;
         }

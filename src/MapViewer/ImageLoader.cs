@@ -21,7 +21,7 @@ namespace MapViewer
 			mSingleImageSize.Height = 838;
 			mSrcBitmap = new Bitmap(mSingleImageSize.Width , mSingleImageSize.Height ,PixelFormat.Format24bppRgb);
 			mHashedFiles = new Hashtable();
-			mAsse=Assembly.GetExecutingAssembly();
+			mAssembly=Assembly.GetExecutingAssembly();
 			mLayers = new ArrayList();
 		}
 
@@ -85,7 +85,7 @@ namespace MapViewer
 
 		/// <summary>
 		/// The Zoom of this screen
-		/// The image will be strached zoom times widely and longly
+		/// The image will be stretched zoom times in width and height
 		/// </summary>
 		public double Zoom
 		{
@@ -310,7 +310,7 @@ namespace MapViewer
 		//The Drawing Frame Size
 		private Size mScreenSize;
 	
-		//The Image Size of a snglie imported picture
+		//The Image Size of a single imported picture
 		private Size mSingleImageSize;
 
 		//Drawing Rectangle in source picture
@@ -322,7 +322,7 @@ namespace MapViewer
 		//draw zoom
 		private double mZoom;
 
-		//Hased files of the last loaded picture
+		//Hashed files of the last loaded picture
 		private Hashtable mHashedFiles;
 		//Source bitmap
 		private Bitmap mSrcBitmap;
@@ -333,7 +333,7 @@ namespace MapViewer
 		private Bitmap mDstBitmap = null;
 
 		//My Assembly
-		private Assembly mAsse = null;
+		private Assembly mAssembly = null;
 
 		//Layers
 

@@ -263,7 +263,7 @@ namespace GalleDor.Tests
 
             Private.Click(home, "MapButton_Click");
             MapForm map = (MapForm)Private.Get(home, "mapForm");
-            Private.Call(map, "readCoordiantes");
+            Private.Call(map, "readCoordinates");
 
             Assert.IsTrue((bool)Private.Get(map, "mMapDataAvailable"));
             Assert.Greater(ParkingDB.Instance.getParkingNumber(), 0);
@@ -289,7 +289,7 @@ namespace GalleDor.Tests
             CoordinatesDB.getInstance().SetCoordinates((int)(CarLat * 1000000), (int)(CarLong * 1000000));
             Private.Click(home, "MapButton_Click");
             MapForm map = (MapForm)Private.Get(home, "mapForm");
-            Private.Call(map, "readCoordiantes");
+            Private.Call(map, "readCoordinates");
             int zoom = (int)Private.Get(map, "mZoomLevel");
             TestEnvironment.Server.Stop();
             try
