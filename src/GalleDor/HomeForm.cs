@@ -313,7 +313,7 @@ namespace GalleDor
 
 
             mTodayScreenSentence = "Loading...";
-            mTodayColor = (Int32)TodayScreenColors.YELLOW; ;
+            mTodayColor = (Int32)TodayScreenColors.YELLOW;
             // The Today file shows "Loading..." in yellow before the rest of the start-up runs.
             WritePark2file(mTodayColor, mTodayScreenSentence);
 
@@ -374,7 +374,7 @@ namespace GalleDor
 
             mFirstFindMyCarRun = true;
 
-            SendMessage((IntPtr)HWND_BROADCAST, (uint)WM_WININICHANGE, 242, 0);
+            SendMessage((IntPtr)HWND_BROADCAST, WM_WININICHANGE, 242, 0);
 
             mOutOfParkingDetectedAndNotSent = false;
 
@@ -891,7 +891,7 @@ namespace GalleDor
             DateTime oldDate = new DateTime(1970, 1, 1, 0, 0, 0);
             span = UtcTime.Subtract(oldDate);
             // Seconds since 1970-01-01, from ticks divided by 10^7.
-            Int64 unixSeconds = (Int64)(span.Ticks / 10000000);
+            Int64 unixSeconds = span.Ticks / 10000000;
 
             //The order of things is the following
             //Color

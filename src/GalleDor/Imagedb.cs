@@ -318,25 +318,21 @@ namespace GalleDor
         /// </summary>
         private void LoadImage(eBmpType ImageType, int ImageNum)
         {
-            Bitmap Temp;
             StreamReader streamReader;
             Assembly a = Assembly.GetExecutingAssembly();
             switch (ImageType)
             {
                 case eBmpType.HOME:
                     streamReader = new StreamReader(a.GetManifestResourceStream(HomeIcons[ImageNum]));
-                    Temp = new Bitmap(streamReader.BaseStream);
-                    mHomeScreenBmp[ImageNum] = Temp;
+                    mHomeScreenBmp[ImageNum] = new Bitmap(streamReader.BaseStream);
                     break;
                 case eBmpType.MAP:
                     streamReader = new StreamReader(a.GetManifestResourceStream(MapIcons[ImageNum]));
-                    Temp = new Bitmap(streamReader.BaseStream);
-                    mMapScreenBmp[ImageNum] = Temp;
+                    mMapScreenBmp[ImageNum] = new Bitmap(streamReader.BaseStream);
                     break;
                 case eBmpType.STATUS:
                     streamReader = new StreamReader(a.GetManifestResourceStream(StatusIcons[ImageNum]));
-                    Temp = new Bitmap(streamReader.BaseStream);
-                    mStatusBmp[ImageNum] = Temp;
+                    mStatusBmp[ImageNum] = new Bitmap(streamReader.BaseStream);
                     break;
             }
         }

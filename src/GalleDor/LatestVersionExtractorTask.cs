@@ -28,8 +28,6 @@ namespace GalleDor
             HttpWebResponse response = null;
             try
             {
-                DateTime dt1 = DateTime.Now ;
-
                 HttpWebRequest req = (HttpWebRequest) WebRequest.Create(url);
 			    req.Timeout=10000 ;
                 response = (HttpWebResponse) req.GetResponse();
@@ -39,8 +37,6 @@ namespace GalleDor
                 result = reader.ReadToEnd();
 
 			    response.Close(); 
-			    
-                DateTime dt2 = DateTime.Now;
             }
             catch (Exception)
             {

@@ -41,13 +41,13 @@ namespace GalleDor
 
 			if (w)
 			{
-				x = Math.Round((this.LToX((double)X) - this.LToX(x)) /Math.Pow(2,(double)(MaxZoom - z)));
-				y = Math.Round((this.LToY((double)Y) - this.LToY(y)) /Math.Pow(2,(double)(MaxZoom - z)));
+				x = Math.Round((this.LToX(X) - this.LToX(x)) /Math.Pow(2, MaxZoom - z));
+				y = Math.Round((this.LToY(Y) - this.LToY(y)) /Math.Pow(2, MaxZoom - z));
 			}
 			else
 			{
-				x = this.XToL((double)(this.LToX(x) + ((int)X << (MaxZoom - z))));
-				y = this.YToL((double)(this.LToY(y) + ((int)Y << (MaxZoom - z))));
+				x = this.XToL(this.LToX(x) + ((int)X << (MaxZoom - z)));
+				y = this.YToL(this.LToY(y) + ((int)Y << (MaxZoom - z)));
 			}
 
 			tempArray[0] = -x;

@@ -679,7 +679,6 @@ namespace GalleDor
                 MyRes.Close();
                 DateTime ts2 = DateTime.Now;
                 LogUtil.getInstance().logMapGenerationTime(ts2.Ticks - ts1.Ticks);
-                System.Drawing.Imaging.ImageAttributes AlphaBlendingAttrs = new System.Drawing.Imaging.ImageAttributes();
                 mMapDataAvailable = true;
                 // Zoom and position are recorded as last good only on success, so a failed fetch
                 // can roll back to them.
@@ -1028,10 +1027,9 @@ namespace GalleDor
         }
         private void GetScreenCoordinates()
         {
-            double[] ret_ll = new double[2];
             // LLToXY takes longitude before latitude. It returns the pixel offset of the fix from
             // the anchor at the current zoom.
-            ret_ll = mMap2pixelHandler.LLToXY(mPrevnCoord[1], mPrevnCoord[0], mCurrentLongitude, mCurrentLatitude, mZoomLevel);
+            double[] ret_ll = mMap2pixelHandler.LLToXY(mPrevnCoord[1], mPrevnCoord[0], mCurrentLongitude, mCurrentLatitude, mZoomLevel);
             // The offset is added to the anchor's screen pixel, which is the screen centre after
             // every fetch.
             mScreenCoord[0] = mPrevScreenCoord[0] + ret_ll[0];
@@ -1096,8 +1094,7 @@ namespace GalleDor
         protected System.Drawing.Bitmap CopyBitmap(System.Drawing.Bitmap source)
         {
             // An independent copy, so drawing on it leaves the source bitmap untouched.
-            System.Drawing.Bitmap newTarget = new System.Drawing.Bitmap(source);
-            return newTarget;
+            return new System.Drawing.Bitmap(source);
         }
 
         private void LocationUpdateTimer_Tick(object sender, System.EventArgs e)

@@ -497,7 +497,7 @@ namespace GalleDor
 						state0.time = LastSamePlaceTime;
 						// Pushes the window centre 50 samples past the last driving point, so the
 						// search runs from 50 before it to 170 after it.
-						state0.index = (int)LastSamePlace + (int)IN_REGION / 2;
+						state0.index = LastSamePlace + IN_REGION / 2;
 					}
 					else
 					{
@@ -508,13 +508,13 @@ namespace GalleDor
 					// Example: index 1000 gives an arrival window of 900..1120.
 					if (state0.index > IN_REGION)
 					{
-						inStart = (int)state0.index - IN_REGION;
-						inStop = (int)state0.index + IN_REGION_LOOK_AHEAD;
+						inStart = state0.index - IN_REGION;
+						inStop = state0.index + IN_REGION_LOOK_AHEAD;
 					}
 					else
 					{
 						inStart = 1;
-						inStop = (int)state0.index + IN_REGION_LOOK_AHEAD;
+						inStop = state0.index + IN_REGION_LOOK_AHEAD;
 					}
 				}
 
@@ -527,8 +527,8 @@ namespace GalleDor
 						// The departure window is the last 100 samples up to now.
 						if (M > OUT_REGION)
 						{
-							outStart = (int)M - OUT_REGION;
-							outStop = (int)M;
+							outStart = M - OUT_REGION;
+							outStop = M;
 						}
 						else
 						{
@@ -540,8 +540,8 @@ namespace GalleDor
 						// two windows are split at the last sample before the gap.
 						if (outStart < inStop && stateReason == SHUT_DOWN)
 						{
-							outStart = (int)lastOnIndex + 1;
-							inStop = (int)lastOnIndex - 1;
+							outStart = lastOnIndex + 1;
+							inStop = lastOnIndex - 1;
 						}
 
 						inNumOfPoints = inStop - inStart + 1;
@@ -673,17 +673,17 @@ namespace GalleDor
 				}
 			}
 
-			prevFix = (int)currFix;
+			prevFix = currFix;
 			// The position and time are kept only when currFix is exactly 1.
 			if (currFix == 1)
 			{
-				prevLat = (int)currLat;
-				prevLong = (int)currLong;
+				prevLat = currLat;
+				prevLong = currLong;
 				prevTime = currTime;
 			}
 
-			prevState = (int)currState;
-			StateExport = (int)currState;
+			prevState = currState;
+			StateExport = currState;
             return isParking;
 		}
 
@@ -694,7 +694,7 @@ namespace GalleDor
 		public double Distance(int lat1, int long1, int lat2, int long2)
 		{
 		   double diffLat = 69.1 * (lat2 - lat1);
-		   double diffLong = 69.1 * (long2 - long1) * Math.Cos((double)lat1/ 57.3 * APP_COEFF1);
+		   double diffLong = 69.1 * (long2 - long1) * Math.Cos(lat1/ 57.3 * APP_COEFF1);
 		   double diffMat = Math.Sqrt(diffLat * diffLat + diffLong * diffLong) * 1609.344 * APP_COEFF1;
 		   return diffMat;
 		}
@@ -707,7 +707,7 @@ namespace GalleDor
 		{
 
 			double diffLat = 69.1 * (lat2 - lat1);
-			double diffLong = 69.1 * (long2 - long1) * Math.Cos((double)lat1 / 57.3 * APP_COEFF);
+			double diffLong = 69.1 * (long2 - long1) * Math.Cos(lat1 / 57.3 * APP_COEFF);
 			double diffMat = Math.Sqrt(diffLat * diffLat + diffLong * diffLong) * 1609.344 * APP_COEFF;
 			return diffMat;
 		}
