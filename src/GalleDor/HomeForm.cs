@@ -890,8 +890,8 @@ namespace GalleDor
             TimeSpan span;
             DateTime oldDate = new DateTime(1970, 1, 1, 0, 0, 0);
             span = UtcTime.Subtract(oldDate);
-            // Seconds since 1970-01-01, from ticks divided by 10^7.
-            Int64 unixSeconds = span.Ticks / 10000000;
+            // Seconds since 1970-01-01.
+            Int64 unixSeconds = span.Ticks / TimeSpan.TicksPerSecond;
 
             //The order of things is the following
             //Color
@@ -1116,10 +1116,10 @@ namespace GalleDor
                 tmpTime = System.DateTime.Now;
 
                 timeElapsed = tmpTime.Ticks - mLastVersionCheckTime.Ticks;
-                // Ticks are turned into minutes (/ 60 / 10^7). 60 * 24 * 14 = 20160 minutes, or 14
+                // Ticks are turned into minutes (/ 60 / TicksPerSecond). 60 * 24 * 14 = 20160 minutes, or 14
                 // days. mLastVersionCheckTime starts at start-up, so the first check comes no
                 // sooner than 14 days of run time.
-                timeElapsed = timeElapsed / 60 / 10000000;
+                timeElapsed = timeElapsed / 60 / TimeSpan.TicksPerSecond;
                 if (timeElapsed > (60 * 24 * 14))
                 {
                     versionTask = new LatestVersionExtractorTask(mVersionName);
@@ -1321,11 +1321,11 @@ namespace GalleDor
             // Local time is used here, matching mFindMyCarTime and mLastTodayFileWrite, which are
             // also set from Now.
             DateTime LocalTime = System.DateTime.Now;
-            // Ticks are 100 ns, so dividing by 10000000 gives whole seconds.
-            Int64 timeElapsed = (LocalTime.Ticks - mLastTodayFileWrite.Ticks) / 10000000;
+            // Ticks are 100 ns, so dividing by TicksPerSecond gives whole seconds.
+            Int64 timeElapsed = (LocalTime.Ticks - mLastTodayFileWrite.Ticks) / TimeSpan.TicksPerSecond;
 
 
-            Int64 timeElapsedSincePark = (LocalTime.Ticks - mFindMyCarTime.Ticks) / 10000000;
+            Int64 timeElapsedSincePark = (LocalTime.Ticks - mFindMyCarTime.Ticks) / TimeSpan.TicksPerSecond;
 
             // A parking overrides the speed sentence and the green color set above, so red wins
             // whenever a parking is shown.

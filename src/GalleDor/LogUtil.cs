@@ -140,7 +140,7 @@ namespace GalleDor
         {
             // Dividing by 10,000,000 turns 25,000,000 into 2.5. That is seconds when time is given
             // in DateTime ticks.
-            logInPlace("MapTime " + (time/10000000).ToString(), 2);
+            logInPlace("MapTime " + (time/TimeSpan.TicksPerSecond).ToString(), 2);
         }
         public void logMapGeneration(string action)
         {
@@ -149,7 +149,7 @@ namespace GalleDor
 
         public void logServerAccessTime(double time)
         {
-            logInPlace("ServerTime " + (time/10000000).ToString(), 3);
+            logInPlace("ServerTime " + (time/TimeSpan.TicksPerSecond).ToString(), 3);
         }
         
         public void logServerAccessURL(String url)

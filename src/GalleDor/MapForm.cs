@@ -728,7 +728,7 @@ namespace GalleDor
             // The integer step drops the remainder, so at the top zoom the slider is pinned to the
             // bar's right end instead. With the numbers above that is 158 - 31 + 41 = 168 rather
             // than 160.
-            if (mZoomLevel == 17)
+            if (mZoomLevel == MAX_ZOOM)
             {
                 mZoomSlideX = mIconMapZoomBarLocation.Width - mIconsSize + mIconMapZoomBarLocation.X;
             }
@@ -1063,7 +1063,7 @@ namespace GalleDor
                 else
                 {
                     // Without a fix the view drops to the widest zoom.
-                    mZoomLevel = 1;
+                    mZoomLevel = MIN_ZOOM;
                     mWasGpsFix = false;
                     mGpsSignalAvailable = false;
                 }

@@ -646,8 +646,8 @@ namespace GalleDor
 						}					
 
 						DateTime dt2 = DateTime.Now;
-						// Ticks are 100 ns, so dividing by 10^7 gives whole seconds.
-						CorrelationTime = (dt2.Ticks - dt1.Ticks) / 10000000;
+						// Ticks are 100 ns, so dividing by TicksPerSecond gives whole seconds.
+						CorrelationTime = (dt2.Ticks - dt1.Ticks) / TimeSpan.TicksPerSecond;
 
 						// Reports parking only if the return path came within 30 m of the arrival
 						// path.
