@@ -1116,9 +1116,9 @@ namespace GalleDor
                 tmpTime = System.DateTime.Now;
 
                 timeElapsed = tmpTime.Ticks - mLastVersionCheckTime.Ticks;
-                // Ticks are turned into minutes (/ 60 / TicksPerSecond). 60 * 24 * 14 = 20160 minutes, or 14
-                // days. mLastVersionCheckTime starts at start-up, so the first check comes no
-                // sooner than 14 days of run time.
+                // Ticks are turned into minutes. 60 * 24 * 14 = 20160 minutes, or 14 days.
+                // mLastVersionCheckTime starts at start-up, so the first check comes no sooner
+                // than 14 days of run time.
                 timeElapsed = timeElapsed / 60 / TimeSpan.TicksPerSecond;
                 if (timeElapsed > (60 * 24 * 14))
                 {
